@@ -113,7 +113,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
 
                 try
                 {
-                    BytesExpected = (UInt16.Parse(payloadFields[1]) * 2u + 1u) * UInt16.Parse(payloadFields[2]) + (uint)Bytes.Length;
+                    BytesExpected = (UInt16.Parse(payloadFields[1]) * 2u + 1u) * UInt16.Parse(payloadFields[2]) + (uint)(Array.IndexOf(Bytes, (byte)10) + 1);
                 }
                 catch (System.Exception)
                 {

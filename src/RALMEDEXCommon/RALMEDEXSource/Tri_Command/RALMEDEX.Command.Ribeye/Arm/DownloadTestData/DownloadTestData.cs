@@ -43,7 +43,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
         #region Base Class Defines
         protected override Commands _Command
         {
-            get { return Commands.QueryArmAndTriggerStatus; }
+            get { return Commands.DownloadTestData; }
         }
         #endregion
 

@@ -21,7 +21,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
         #region Base Class Defines
         protected override Commands _Command
         {
-            get { return Commands.QueryNumberOfLEDs; }
+            get { return Commands.QueryDataAvailable; }
         }
         #endregion
 
