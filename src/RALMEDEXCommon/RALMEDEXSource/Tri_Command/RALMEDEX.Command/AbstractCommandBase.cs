@@ -93,14 +93,7 @@ namespace RALMEDEX.DASLib.Command
             UserCallbackData = callbackData;
             UserCallbackFunction = pending;
             Send();
-            Task.Delay(TimeoutMillisec).ContinueWith(t =>
-            {
-                if (Interlocked.CompareExchange(ref UserCallbackFunction, null, pending) == pending)
-                {
-                    LogExchange();
-                    pending(new CommandReport(CommandStatus.Failure, callbackData));
-                }
-            });
+            Task.Delay(TimeoutMillisec).ContinueWith(t => CallBackOnce(pending, new CommandReport(CommandStatus.Failure, callbackData)));
         }
 
         private void Send()
@@ -196,13 +189,20 @@ namespace RALMEDEX.DASLib.Command
         /// </summary>
         protected CommandReceiveAction UserCallback(ICommandReport report)
         {
-            Action<ICommandReport> callback = Interlocked.Exchange(ref UserCallbackFunction, null);
-            if (callback != null)
+            CallBackOnce(UserCallbackFunction, report);
+            return CommandReceiveAction.Done;
+        }
+
+        /// <summary>
+        /// Logs the exchange and calls callback, when it is still the pending one.
+        /// </summary>
+        private void CallBackOnce(Action<ICommandReport> callback, ICommandReport report)
+        {
+            if (callback != null && Interlocked.CompareExchange(ref UserCallbackFunction, null, callback) == callback)
             {
                 LogExchange();
                 callback(report);
             }
-            return CommandReceiveAction.Done;
         }
         #endregion
 
