@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -78,6 +79,19 @@ namespace RALMEDEX.DASLib.Tests
             Assert.Equal(Success, query.SyncExecute());
             Assert.Equal(4, query.NumberOfChannels);
             Assert.Equal(Positions, query.Positions);
+
+            // the answer is read on the sensor's thread, which takes the default culture
+            CultureInfo.DefaultThreadCurrentCulture = PacketTests.CommaDecimal();
+            try
+            {
+                query = new QueryCurrentPositions(Device);
+                Assert.Equal(Success, query.SyncExecute());
+                Assert.Equal(Positions, query.Positions);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
         }
 
         [Fact]

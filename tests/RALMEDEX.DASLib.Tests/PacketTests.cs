@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using RALMEDEX.DASLib.Command;
@@ -12,6 +13,17 @@ namespace RALMEDEX.DASLib.Tests
     /// </summary>
     public class PacketTests
     {
+        /// <summary>
+        /// A culture that writes 1.5 as "1,5", as a German or French locale does.
+        /// </summary>
+        internal static CultureInfo CommaDecimal()
+        {
+            CultureInfo culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            culture.NumberFormat.NumberDecimalSeparator = ",";
+            culture.NumberFormat.NumberGroupSeparator = ".";
+            return culture;
+        }
+
         [Fact]
         public void CommandPacket_FramesParametersWithChecksum_AndSplitsAnswers()
         {
@@ -27,6 +39,29 @@ namespace RALMEDEX.DASLib.Tests
 
             CommandPacket answer = new CommandPacket(Encoding.ASCII.GetBytes("0#RB-7#\r\n"));
             Assert.Equal(new[] { "0", "RB-7" }, answer.Parameter);
+        }
+
+        [Fact]
+        public void CommandPacket_DecimalsUsePoint_WhateverTheCulture()
+        {
+            CultureInfo before = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CommaDecimal();
+            try
+            {
+                CommandPacket packet = new CommandPacket();
+                packet.Parameter = new string[2];
+                packet.SetParameter(0, 1.5);
+                packet.SetParameter(1, 2.25f);
+                Assert.Equal(new[] { "1.5", "2.25" }, packet.Parameter);
+
+                float value;
+                new CommandPacket(Encoding.ASCII.GetBytes("0#1.5#\r\n")).GetParameter(1, out value);
+                Assert.Equal(1.5f, value);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = before;
+            }
         }
 
         [Theory]

@@ -243,7 +243,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
 
         public void GetParameter(int Position, out float Value)
         {
-            float.TryParse(Parameter[Position], out Value);
+            float.TryParse(Parameter[Position], NumberStyles.Float, InvariantCulture, out Value);
         }
 
         public void GetParameter(int Position, out string Value)
@@ -253,7 +253,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
         // SETTERS 
         public void SetParameter(int Position, double Value)
         {
-            Parameter[Position] = Value.ToString();
+            Parameter[Position] = Value.ToString(InvariantCulture);
         }
 
         public void SetParameter(int Position, long Value)
@@ -288,7 +288,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
 
         public void SetParameter(int Position, float Value)
         {
-            Parameter[Position] = Value.ToString();
+            Parameter[Position] = Value.ToString(InvariantCulture);
         }
 
         public void SetParameter(int Position, string Value)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using RALMEDEX.DASLib.Communication;
 
 namespace RALMEDEX.DASLib.Command.Ribeye
@@ -71,7 +72,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
                 }
                 for (int j = 0; j < i; j++)
                 {
-                    _Positions[j] = float.Parse(numbers[j]);
+                    _Positions[j] = float.Parse(numbers[j], CultureInfo.InvariantCulture);
                 }
             }
             return CommandReceiveAction.Done;
