@@ -62,15 +62,15 @@ namespace RALMEDEX.DASLib.Command.Ribeye
             }
             Parameter = new string[NumParameters];		// Declare the right amount of storage to name the parameters
 
-            int ChannelNumber = 0;
+            int ParameterNumber = 0;
             StringBuilder tmp = new StringBuilder();
 
             foreach (byte b in Bytes)
             {
                 if ('#' == b)
                 {
-                    Parameter[ChannelNumber] = tmp.ToString();		// Assign the value when we get to the next field
-                    ChannelNumber++;
+                    Parameter[ParameterNumber] = tmp.ToString();		// Assign the value when we get to the next field
+                    ParameterNumber++;
                     tmp = new StringBuilder();
                 }
                 else
@@ -99,7 +99,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
             {
                 return PacketState.Failed;
             }
-            if('?' == (char)Bytes[0])
+            if('?' == Bytes[0])
             {
                 return PacketState.Failed;
             }
@@ -112,7 +112,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
             char EOL_char_hi = (char)Bytes[Bytes.Length - 2];
             char EOL_char_lo = (char)Bytes[Bytes.Length - 1];
 
-            if ((int)EOL_char_hi == 13 && (int)EOL_char_lo == 10)
+            if (EOL_char_hi == 13 && EOL_char_lo == 10)
             {
                 return PacketState.Complete;
             }
@@ -145,10 +145,9 @@ namespace RALMEDEX.DASLib.Command.Ribeye
             int offset = 0;
             foreach (string p in Parameter)
             {
-                string s = p;
-                for (int i = 0; i < s.Length; i++)
+                for (int i = 0; i < p.Length; i++)
                 {
-                    char thischar = s[i];
+                    char thischar = p[i];
                     b[offset] = (byte)thischar;
                     offset++;
                 }
@@ -160,7 +159,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
             string checksumstring = Checksum.ToString();
             for (int i = 0; i < checksumstring.Length; i++)
             {
-                char thischar = (char)checksumstring[i];
+                char thischar = checksumstring[i];
                 b[offset] = (byte)thischar;
                 offset++;
             }

@@ -34,15 +34,15 @@ namespace RALMEDEX.DASLib.Command.Ribeye
             }
             Parameter = new string[NumParameters];		// Declare the right amount of storage to name the parameters
 
-            int ChannelNumber = 0;
+            int ParameterNumber = 0;
             StringBuilder tmp = new StringBuilder();
             uint i = 0;
             foreach (byte b in Bytes)
             {
                 if ('#' == b)
                 {
-                    Parameter[ChannelNumber] = tmp.ToString();		// Assign the value when we get to the next field
-                    ChannelNumber++;
+                    Parameter[ParameterNumber] = tmp.ToString();		// Assign the value when we get to the next field
+                    ParameterNumber++;
                     tmp = new StringBuilder();
                 }
                 else
