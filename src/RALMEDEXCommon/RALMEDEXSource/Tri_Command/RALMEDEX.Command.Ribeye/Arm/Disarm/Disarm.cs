@@ -9,7 +9,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
     public class Disarm : ArmCommands
     {
         #region Private Constants
-        private const string DISARM_COMMAND = "D";
+        private const string DisarmCommand = "D";
         #endregion
 
         #region Base Class Defines
@@ -23,17 +23,17 @@ namespace RALMEDEX.DASLib.Command.Ribeye
         public Disarm(ICommunication sock)
             : base(sock)
         {
-            // ARM command has no response packet parameters
+            // DISARM command has no response packet parameters
             command.Parameter = new string[1];
-            command.SetParameter(0, DISARM_COMMAND);
+            command.SetParameter(0, DisarmCommand);
         }
 
         public Disarm(ICommunication sock, int TimeoutMillisec)
             : base(sock, TimeoutMillisec)
         {
-            // ARM command has no response packet parameters
+            // DISARM command has no response packet parameters
             command.Parameter = new string[1];
-            command.SetParameter(0, DISARM_COMMAND);
+            command.SetParameter(0, DisarmCommand);
         }
         #endregion
     }

@@ -11,7 +11,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
     /// #status_code#'PFD_return_parameter' status_code==Busy. Unit not currently allowing memory to be erased. Check state with the SCommand.
     /// Examples:
     /// commandstring = "PFD"
-    /// #0#Ready: Unit currently recording data. Make sure to issue DISARM_COMMAND command.
+    /// #0#Ready: Unit currently recording data. Make sure to issue DisarmCommand command.
     /// #0#Success: Ready for data collection.
     /// #1#Busy: Unit not currently allowing memory to be erased. Check state with the SCommand.
     /// </summary>
