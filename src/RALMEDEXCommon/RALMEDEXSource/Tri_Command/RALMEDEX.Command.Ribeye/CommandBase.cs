@@ -56,7 +56,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
         {
             base.CommandToString(ref lines);
 
-            System.Text.StringBuilder sb = new StringBuilder();
+            StringBuilder sb = new StringBuilder();
             for (int i = 0; i < command.OriginalBytes.Length; i++)
             {
                 if ((command.OriginalBytes[i] != 10) && (command.OriginalBytes[i] != 13))
@@ -83,7 +83,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
                 return;
             }
 
-            System.Text.StringBuilder sb = new StringBuilder();
+            StringBuilder sb = new StringBuilder();
             for (int i = 0; i < Math.Min(30, response.OriginalBytes.Length); i++)
             {
                 if ((response.OriginalBytes[i] != 10) && (response.OriginalBytes[i] != 13))

@@ -51,10 +51,8 @@ namespace RALMEDEX.DASLib.Command.Ribeye
         {
             if (response.Status == CommandPacket.CommandStatus.Success)
             {
-                int i;
-                response.GetParameter(1, out i);
-                _numChannels = i;
-                _Positions = new float[i];
+                response.GetParameter(1, out _numChannels);
+                _Positions = new float[_numChannels];
                 string s;
                 response.GetParameter(2, out s);
                 string[] numbers = s.Split(',');
@@ -70,7 +68,7 @@ namespace RALMEDEX.DASLib.Command.Ribeye
                     numbers2[numbers2.Length - 1] = lastNumbers[1];
                     numbers = numbers2;
                 }
-                for (int j = 0; j < i; j++)
+                for (int j = 0; j < _numChannels; j++)
                 {
                     _Positions[j] = float.Parse(numbers[j], CultureInfo.InvariantCulture);
                 }
